@@ -1,0 +1,97 @@
+using System;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Tilemaps;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Shared test setup: a fresh world per test, and the level's pickups and ground as its rooms
+// hold them.
+public abstract class World
+{
+    protected World()
+    {
+        Engine.Reset();
+        GameStats.ResetStats();
+        Player1Stats.ResetStats();
+        Player2Stats.ResetStats();
+        GameStats.IsPaused = Player1Stats.IsPaused = Player2Stats.IsPaused = false;
+        GameStats.MaxMoney = Player1Stats.MaxMoney = Player2Stats.MaxMoney = 250;
+        UnityEngine.Random.InitState(1);
+    }
+
+    protected static void Frames(int n)
+    {
+        for (int i = 0; i < n; i++)
+            Engine.Frame();
+    }
+
+    protected static bool Played(AudioManager audio, string sound) => audio.sounds.First(s => s.name == sound).source.isPlaying;
+
+    protected static int Count(Transform parent, string name) =>
+        Enumerable.Range(0, parent.childCount).Count(i => parent.GetChild(i).name == name);
+
+    // The host's part of the fade animation: once asked to fade, the image ends fully opaque.
+    protected static void PlayFade(Animator anim, UnityEngine.UI.Image fade)
+    {
+        Assert.True(anim.GetBool("Fade"));
+        fade.color = new Color(0, 0, 0, 1);
+    }
+
+    protected static int LoadedScene() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex;
+
+    protected static Tilemap Ground(Vector3 origin, int layer, int fromX, int toX, int y = 0)
+    {
+        GameObject go = LevelScene.Obj("Ground", origin);
+        go.layer = layer;
+        Tilemap map = LevelScene.Add<Tilemap>(go);
+        for (int x = fromX; x <= toX; x++)
+            map.SetTile(new Vector3Int(x, y, 0), LevelScene.Tile);
+        LevelScene.Add<TilemapCollider2D>(go);
+        LevelScene.Activate();
+        return map;
+    }
+
+    // A pickup as the rooms hold it: a body with a child that carries the trigger, the sprite and
+    // the script.
+    protected static (GameObject root, T script) Pickup<T>(string name, Vector3 at, int layer = 0, Action<T> set = null) where T : Component
+    {
+        GameObject root = LevelScene.Obj(name, at);
+        LevelScene.Add<Rigidbody2D>(root, b => b.bodyType = RigidbodyType2D.Kinematic);
+        GameObject child = LevelScene.Obj(name + "Body", default, root.transform);
+        child.layer = layer;
+        LevelScene.Add<BoxCollider2D>(child, c => c.isTrigger = true);
+        LevelScene.Add<SpriteRenderer>(child, s => s.sprite = LevelScene.Sprite(name));
+        T script = LevelScene.Add(child, set);
+        LevelScene.Activate();
+        return (root, script);
+    }
+
+    protected static GameObject Potion(Stats stats, int amount, Vector3 at, float costMultiplier = 1f) =>
+        Pickup<HealthPotion>("potion", at, 0, p =>
+        {
+            p.stats = stats;
+            p.amountToEffect = amount;
+            p.costMultiplier = costMultiplier;
+            p.particles = LevelScene.Particles("PotionParticles");
+        }).root;
+
+    // A talisman: an item on the items layer with a cost but no effect on touch.
+    protected static GameObject Talisman(string sprite, Vector3 at) =>
+        Pickup<HealthPotion>(sprite, at, LevelScene.ItemLayer, p => p.costMultiplier = 2f).root;
+
+    // Builds objects until one survives its own Start; some remove themselves at random.
+    protected static GameObject Survivor(Func<GameObject> make)
+    {
+        for (int i = 0; i < 50; i++)
+        {
+            GameObject go = make();
+            Engine.Frame();
+            if (go != null)
+                return go;
+        }
+        throw new Exception("none survived");
+    }
+}
