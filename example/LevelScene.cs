@@ -228,8 +228,8 @@ public class LevelScene
             o.objectives = s.objectives;
             o.objectiveText = s.objectiveText;
         });
-        Add<EZCameraShake.CameraShaker>(s.camera);
         Add<FollowPlayer>(s.camera);
+        Add<EZCameraShake.CameraShaker>(s.camera);
 
         s.player = Player<PlayerMovement, InventoryManager>("Player", s.slot, s.audio, m => m.OnLanding);
         s.pm = s.player.GetComponent<PlayerMovement>();

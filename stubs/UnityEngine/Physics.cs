@@ -128,7 +128,7 @@ namespace UnityEngine
         static bool Slab(float o, float d, float min, float max, ref float enter, ref float exit)
         {
             if (Math.Abs(d) < 1e-9)
-                return o >= min && o <= max;
+                return o > min && o < max;
             float t1 = (min - o) / d, t2 = (max - o) / d;
             enter = Math.Max(enter, Math.Min(t1, t2));
             exit = Math.Min(exit, Math.Max(t1, t2));
