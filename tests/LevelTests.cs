@@ -31,8 +31,8 @@ public class LevelTests : World
     public void CoinsAndPotsPayThePlayerWhoTouchesThem()
     {
         LevelScene level = LevelScene.Build(false);
-        var coin = Pickup<Coin>("coin", new Vector3(0, 5), 0, c => c.coinParticles = LevelScene.Particles("CoinParticles")).root;
-        GameObject pot = Survivor(() => Pickup<Pottery>("pot", new Vector3(0, 10), 0, p => p.potteryParticles = LevelScene.Particles("PotParticles")).script.gameObject);
+        var coin = Spawn<Coin>("coin", new Vector3(0, 5), 0, c => c.coinParticles = LevelScene.Particles("CoinParticles")).root;
+        GameObject pot = Survivor(() => Spawn<Pottery>("pot", new Vector3(0, 10), 0, p => p.potteryParticles = LevelScene.Particles("PotParticles")).script.gameObject);
         coin.transform.position = level.player.transform.position;
         Engine.Frame();
         Assert.InRange(level.gm.money, 15, 34);
@@ -66,7 +66,7 @@ public class LevelTests : World
         // A coin that would reach the cap is taken but adds nothing.
         level.gm.moneyThisLevel = level.gm.maxMoney - 10;
         int money = level.gm.money;
-        GameObject coin = Pickup<Coin>("coin", level.player.transform.position, 0, c => c.coinParticles = LevelScene.Particles("CoinParticles")).root;
+        GameObject coin = Spawn<Coin>("coin", level.player.transform.position, 0, c => c.coinParticles = LevelScene.Particles("CoinParticles")).root;
         Engine.Frame();
         Assert.Equal(money, level.gm.money);
         Assert.True(coin == null);

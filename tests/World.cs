@@ -54,9 +54,9 @@ public abstract class World
         return map;
     }
 
-    // A pickup as the rooms hold it: a body with a child that carries the trigger, the sprite and
-    // the script.
-    protected static (GameObject root, T script) Pickup<T>(string name, Vector3 at, int layer = 0, Action<T> set = null) where T : Component
+    // A pickup or an enemy as the rooms hold it: a body with a child that carries the trigger, the
+    // sprite and the script.
+    protected static (GameObject root, T script) Spawn<T>(string name, Vector3 at, int layer = 0, Action<T> set = null) where T : Component
     {
         GameObject root = LevelScene.Obj(name, at);
         LevelScene.Add<Rigidbody2D>(root, b => b.bodyType = RigidbodyType2D.Kinematic);
@@ -70,7 +70,7 @@ public abstract class World
     }
 
     protected static GameObject Potion(Stats stats, int amount, Vector3 at, float costMultiplier = 1f) =>
-        Pickup<HealthPotion>("potion", at, 0, p =>
+        Spawn<HealthPotion>("potion", at, 0, p =>
         {
             p.stats = stats;
             p.amountToEffect = amount;
@@ -80,7 +80,17 @@ public abstract class World
 
     // A talisman: an item on the items layer with a cost but no effect on touch.
     protected static GameObject Talisman(string sprite, Vector3 at) =>
-        Pickup<HealthPotion>(sprite, at, LevelScene.ItemLayer, p => p.costMultiplier = 2f).root;
+        Spawn<HealthPotion>(sprite, at, LevelScene.ItemLayer, p => p.costMultiplier = 2f).root;
+
+    // Three drop prefabs, tagged Loot, their colliders off until dropped.
+    protected static GameObject[] Drops() => System.Array.ConvertAll(new[] { "drop0", "drop1", "drop2" }, name =>
+    {
+        GameObject drop = LevelScene.Obj(name);
+        drop.tag = "Loot";
+        LevelScene.Add<Rigidbody2D>(drop);
+        LevelScene.Add<BoxCollider2D>(LevelScene.Obj("Body", default, drop.transform), c => c.enabled = false);
+        return LevelScene.Prefab(drop);
+    });
 
     // Builds objects until one survives its own Start; some remove themselves at random.
     protected static GameObject Survivor(Func<GameObject> make)
