@@ -106,9 +106,20 @@ public class CeilingMonster : MonoBehaviour
         }
     }
 
+    // Each kind of player holds canMove on its own movement script.
+    void SetCanMove(Collider2D player, bool canMove)
+    {
+        if (gm != null)
+            player.GetComponent<PlayerMovement>().canMove = canMove;
+        else if (player.name == "Player1")
+            player.GetComponent<Player1Movement>().canMove = canMove;
+        else
+            player.GetComponent<Player2Movement>().canMove = canMove;
+    }
+
     IEnumerator DisablePlayer(Collider2D player)
     {
-        player.GetComponent<PlayerMovement>().canMove = false;
+        SetCanMove(player, false);
         // Holds the player in place during the grab; this is replaced with FreezeRotation on
         // release.
         player.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezePosition;
@@ -140,7 +151,7 @@ public class CeilingMonster : MonoBehaviour
             }
         }
 
-        player.GetComponent<PlayerMovement>().canMove = true;
+        SetCanMove(player, true);
 
         BoxCollider2D[] colliders = bait.GetComponentsInChildren<BoxCollider2D>();
         foreach (BoxCollider2D col in colliders)

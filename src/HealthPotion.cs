@@ -89,9 +89,6 @@ public class HealthPotion : MonoBehaviour
                 // Any collider tagged Player that is not named "Player1" counts as player two.
                 if (collision.name == "Player1")
                 {
-                    // Called before the stat change, so the display refreshed here reflects the
-                    // values from before this pickup.
-                    cgm.UpdateP1Health();
                     switch (stats)
                     {
                         case Stats.Health:
@@ -132,8 +129,9 @@ public class HealthPotion : MonoBehaviour
                         default:
                             break;
                     }
+                    // Refreshed after the change, so the hearts show the new health.
+                    cgm.UpdateP1Health();
                 } else {
-                    cgm.UpdateP2Health();
                     switch (stats)
                     {
                         case Stats.Health:
@@ -174,6 +172,7 @@ public class HealthPotion : MonoBehaviour
                         default:
                             break;
                     }
+                    cgm.UpdateP2Health();
                 }                
             }
         }

@@ -179,18 +179,7 @@ public class PlayerTests : World
         GameObject item = Potion(Stats.Health, 1, new Vector3(40, 40), 1.5f);
         Engine.MakePrefab(item);
         Stand();
-        Table table = Survivor(() =>
-        {
-            GameObject t = LevelScene.Obj("Table", new Vector3(0, 0.8f));
-            Transform display = LevelScene.Obj("Display", default, t.transform).transform;
-            var price = LevelScene.Text(t.transform, "Price");
-            GameObject counter = LevelScene.Obj("Counter", default, t.transform);
-            counter.layer = LevelScene.ShopLayer;
-            LevelScene.Add<BoxCollider2D>(counter, c => c.size = new Vector2(2, 1));
-            LevelScene.Add<Table>(t, x => { x.purchasableItems = new[] { item }; x.parent = display; x.costText = price; });
-            LevelScene.Activate();
-            return t;
-        }).GetComponent<Table>();
+        Table table = Shop(new Vector3(0, 0.8f), item);
         Assert.InRange(table.cost, 75, 299);
         Assert.Equal(table.cost.ToString(), table.transform.GetChild(1).GetComponent<TMPro.TextMeshProUGUI>().text);
         Assert.False(table.transform.GetChild(0).GetComponentInChildren<BoxCollider2D>().enabled);

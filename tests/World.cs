@@ -92,6 +92,21 @@ public abstract class World
         return LevelScene.Prefab(drop);
     });
 
+    // A shop table that survived its own Awake: the item's display, the price and the counter
+    // the player stands under.
+    protected static Table Shop(Vector3 at, GameObject item) => Survivor(() =>
+    {
+        GameObject t = LevelScene.Obj("Table", at);
+        Transform display = LevelScene.Obj("Display", default, t.transform).transform;
+        var price = LevelScene.Text(t.transform, "Price");
+        GameObject counter = LevelScene.Obj("Counter", default, t.transform);
+        counter.layer = LevelScene.ShopLayer;
+        LevelScene.Add<BoxCollider2D>(counter, c => c.size = new Vector2(2, 1));
+        LevelScene.Add<Table>(t, x => { x.purchasableItems = new[] { item }; x.parent = display; x.costText = price; });
+        LevelScene.Activate();
+        return t;
+    }).GetComponent<Table>();
+
     // Builds objects until one survives its own Start; some remove themselves at random.
     protected static GameObject Survivor(Func<GameObject> make)
     {
