@@ -98,3 +98,179 @@ public class CoOpTests : World
         Assert.Equal((table.cost + 10, 10, 0), (s.cgm.p1money, s.cgm.p2money, table.transform.childCount));
     }
 }
+
+public class CoOpCreditTests : World
+{
+    readonly CoOpScene s;
+
+    public CoOpCreditTests()
+    {
+        s = CoOpScene.Build();
+        s.Stand();
+        s.player2.transform.position = new Vector3(20, 0);
+        Engine.Frame();
+    }
+
+    static (int, int) Hearts(Transform parent) => (Count(parent, "Heart(Clone)"), Count(parent, "GreyHeart(Clone)"));
+
+    [Fact]
+    public void PickupsAndEnemiesCreditThePlayerWhoTouchesThemAndKillsCountForBoth()
+    {
+        CoOpGameManager g = s.cgm;
+        Spawn<Coin>("coin", new Vector3(20, 0), 0, c => c.coinParticles = LevelScene.Particles("CoinParticles"));
+        Engine.Frame();
+        Assert.Equal(0, g.p1money);
+        Assert.InRange(g.p2money, 15, 34);
+
+        g.p1health = 2;
+        Potion(Stats.Health, 1, Vector3.zero);
+        Engine.Frame();
+        Assert.Equal((3, 3), (g.p1health, g.p2health));
+        Engine.Frame();
+        Assert.Equal((3, 0), Hearts(g.p1healthParent));
+
+        var drops = Drops();
+        Spawn<ManaBomb>("bomb", new Vector3(20, 0), 0, b => { b.drops = drops; b.particles = LevelScene.Particles("P"); });
+        Spawn<Eye>("eye", Vector3.zero, 0, e => { e.drops = drops; e.particles = e.eggParticles = LevelScene.Particles("P"); });
+        Frames(2);
+        Assert.Equal((100f, 80f), (g.p1mana, g.p2mana));
+        Assert.Equal((2, 3), (g.p1health, g.p2health));
+        Assert.Equal((2, 1), (g.enemiesKilled, g.megaEnemiesKilled));
+        Assert.True(s.om.allowExit);
+    }
+
+    [Fact]
+    public void ACeilingMonsterHoldsAndReleasesACoOpPlayer()
+    {
+        Ground(Vector3.zero, LevelScene.GroundLayer, 18, 22, 4);
+        GameObject root = LevelScene.Obj("CeilingMonster", new Vector3(20.5f, 2));
+        Transform baitPos = LevelScene.Obj("BaitPos", new Vector3(0, -2), root.transform).transform;
+        GameObject grab = LevelScene.Obj("Grab", new Vector3(0, -1), root.transform);
+        LevelScene.Add<BoxCollider2D>(grab, c => c.isTrigger = true);
+        LevelScene.Add<CeilingMonster>(grab, m => { m.drops = Drops(); m.baitPos = baitPos; m.distance = 2; m.walls = LevelScene.Mask(LevelScene.GroundLayer); m.particles = LevelScene.Particles("P"); });
+        LevelScene.Activate();
+        Engine.Frame();
+        s.player2.transform.position = new Vector3(20.5f, 2.6f);
+        Engine.Frame();
+        Assert.False(s.move2.canMove);
+        Engine.Run(2.1f);
+        Assert.Equal((true, 2, 3), (s.move2.canMove, s.cgm.p2health, s.cgm.p1health));
+        Assert.Equal(RigidbodyConstraints2D.FreezeRotation, s.player2.GetComponent<Rigidbody2D>().constraints);
+        Assert.True(root == null);
+    }
+
+    [Fact]
+    public void BothPlayersLeaveThroughTheExitBeforeTheLevelEnds()
+    {
+        GameObject exit = LevelScene.Obj("Exit", new Vector3(10, 0));
+        LevelScene.Add<BoxCollider2D>(exit, c => c.isTrigger = true);
+        LevelScene.Add<Exit>(exit, e => e.completeText = s.completeText);
+        LevelScene.Activate();
+        s.cgm.enemiesKilled = 1;
+        s.cgm.p2health = 2;
+        Player1Stats.Score = 100;
+        Engine.Frame();
+        s.player1.transform.position = exit.transform.position;
+        Engine.Frame();
+        Assert.False(s.player1.activeSelf);
+        Assert.False(s.fadeAnim.GetBool("Fade"));
+        s.player2.transform.position = exit.transform.position;
+        Engine.Frame();
+        Assert.False(s.player2.activeSelf);
+        Assert.Equal((20, 150, 100), (Player1Stats.EnemyKillsScore, Player1Stats.HealthLeftScore, Player2Stats.HealthLeftScore));
+        Assert.Equal(100 + 20 + 150 + Player1Stats.TimeTakenScore, Player1Stats.Score);
+        Assert.Equal(2, Player2Stats.Health);
+        PlayFade(s.fadeAnim, s.fade);
+        Frames(2);
+        Assert.Equal(8, LoadedScene());
+    }
+
+    [Fact]
+    public void APlayerAtZeroHealthIsHiddenAndTheGameOverSceneFollows()
+    {
+        s.cgm.p2health = 0;
+        Engine.Frame();
+        Assert.False(s.player2.activeSelf);
+        Assert.True(s.player1.activeSelf);
+        PlayFade(s.fadeAnim, s.fade);
+        Frames(2);
+        Assert.Equal(9, LoadedScene());
+    }
+
+    [Fact]
+    public void PauseStopsTheSharedTimerAndBothPlayersAndContinueClearsEveryPauseFlag()
+    {
+        Input.Press("Cancel");
+        Engine.Frame();
+        Assert.False(s.cgm.timer.IsRunning);
+        Assert.All(new[] { s.player1, s.player2 }, p => Assert.False(p.GetComponent<CharacterController2D>().enabled));
+        Assert.False(s.move1.enabled || s.move2.enabled);
+        Player1Stats.IsPaused = Player2Stats.IsPaused = true;
+        s.pause.Continue();
+        Assert.True(s.cgm.timer.IsRunning);
+        Assert.True(s.move1.enabled && s.move2.enabled && s.player2.GetComponent<CharacterController2D>().enabled);
+        Assert.False(GameStats.IsPaused || Player1Stats.IsPaused || Player2Stats.IsPaused);
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    [Fact]
+    public void BothPlayersStatsSaveAndLoadAndANewGameStartsFresh()
+    {
+        Player1Stats.Money = 11;
+        Player1Stats.MaxHealth = 5;
+        Player2Stats.Money = 22;
+        Player2Stats.Mana = 33;
+        Player2Stats.MaxMoney = 400;
+        Player2Stats.LevelNumber = 3;
+        s.cgm.SaveStats();
+        Player1Stats.ResetStats();
+        Player2Stats.ResetStats();
+        Assert.Equal((0, 3, 0, 100, 1), (Player1Stats.Money, Player1Stats.MaxHealth, Player2Stats.Money, Player2Stats.Mana, Player2Stats.LevelNumber));
+        s.cgm.LoadStats();
+        Assert.Equal((11, 5, 22, 33, 400, 3), (Player1Stats.Money, Player1Stats.MaxHealth, Player2Stats.Money, Player2Stats.Mana, Player2Stats.MaxMoney, Player2Stats.LevelNumber));
+    }
+
+    [Fact]
+    public void TheCoOpScoreScreenSumsBothPlayersThenShowsTheirScores()
+    {
+        Player1Stats.EnemyKillsScore = Player2Stats.EnemyKillsScore = 40;
+        Player1Stats.TimeTakenScore = Player2Stats.TimeTakenScore = 200;
+        Player1Stats.HealthLeftScore = 150;
+        Player2Stats.HealthLeftScore = 50;
+        Player1Stats.Score = 700;
+        Player2Stats.Score = 500;
+        PlayerPrefs.SetInt("LevelNumber", 4);
+        Transform canvas = LevelScene.Obj("Scores").transform;
+        UpdateCoOpScores scores = LevelScene.Add<UpdateCoOpScores>(LevelScene.Obj("ScoreScreen"), c =>
+        {
+            c.enemiesText = LevelScene.Text(canvas, "Enemies");
+            c.healthText = LevelScene.Text(canvas, "Health");
+            c.timeText = LevelScene.Text(canvas, "Time");
+            c.totalText = LevelScene.Text(canvas, "Total");
+            c.p1totalText = LevelScene.Text(canvas, "P1Total");
+            c.p2totalText = LevelScene.Text(canvas, "P2Total");
+            c.levelText = LevelScene.Text(canvas, "Level");
+            c.fade = s.fade;
+            c.fadeAnim = s.fadeAnim;
+        });
+        LevelScene.Activate();
+        Engine.Frame();
+        Assert.Equal(("80", "200", "400", "680", "390", "290", "LEVEL 3 COMPLETED"), (scores.enemiesText.text, scores.healthText.text, scores.timeText.text, scores.totalText.text, scores.p1totalText.text, scores.p2totalText.text, scores.levelText.text));
+        Assert.True(Engine.RunUntil(() => Played(s.audio, "Hit"), 2.1f));
+        Assert.Equal(("1200", "700", "500"), (scores.totalText.text, scores.p1totalText.text, scores.p2totalText.text));
+        scores.NextLevel();
+        PlayFade(s.fadeAnim, s.fade);
+        Frames(2);
+        Assert.Equal(7, LoadedScene());
+    }
+
+    [Fact]
+    public void GenerationPutsBothPlayersAtStartPositions()
+    {
+        Engine.Reset();
+        CoOpScene generated = CoOpScene.Build(true);
+        Engine.Frame();
+        foreach (GameObject p in new[] { generated.player1, generated.player2 })
+            Assert.Contains(LevelScene.StartPositions, at => at.x == p.transform.position.x && Mathf.Abs(at.y - p.transform.position.y) < 0.1f);
+    }
+}
