@@ -11,7 +11,7 @@ using UnityEngine.UI;
 // while their fields are set and wake together in Activate, as a loaded scene does.
 public class LevelScene
 {
-    public const int PlayerLayer = 8, GroundLayer = 9, ExplodableLayer = 10, RoomLayer = 11, LadderLayer = 12, ShopLayer = 13, ItemLayer = 14, EnemyLayer = 15;
+    public const int PlayerLayer = 8, GroundLayer = 9, ExplodableLayer = 10, RoomLayer = 11, LadderLayer = 12, ShopLayer = 13, ItemLayer = 14;
     public static readonly string[] Sounds = { "Coin", "Open", "Pickup", "Drop", "Explosion", "Jump", "Walk", "PlayerHit", "EnemyHit", "Click", "Pause", "Hit" };
     public static readonly Vector3[] StartPositions = { new Vector3(5, 35), new Vector3(15, 35), new Vector3(25, 35), new Vector3(35, 35) };
 

@@ -63,7 +63,6 @@ namespace UnityEngine
         public Sprite sprite;
         public bool flipX;
         public int sortingOrder;
-        public Color color = Color.white;
     }
 
     // A store of parameters; it plays no clips.

@@ -96,7 +96,6 @@ namespace UnityEngine
         public Vector2 point;
         public float distance;
 
-        public Transform transform => collider?.transform;
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
