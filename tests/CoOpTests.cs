@@ -8,8 +8,6 @@ using Xunit;
 // The co-op level: each player's controls, stats and HUD, and the shared exit, pause and scores.
 public class CoOpTests : World
 {
-    static (int, int) Hearts(Transform parent) => (Count(parent, "Heart(Clone)"), Count(parent, "GreyHeart(Clone)"));
-
     [Fact]
     public void EachPlayersHudShowsTheirCarriedStatsAndSavesThem()
     {
@@ -110,8 +108,6 @@ public class CoOpCreditTests : World
         s.player2.transform.position = new Vector3(20, 0);
         Engine.Frame();
     }
-
-    static (int, int) Hearts(Transform parent) => (Count(parent, "Heart(Clone)"), Count(parent, "GreyHeart(Clone)"));
 
     [Fact]
     public void PickupsAndEnemiesCreditThePlayerWhoTouchesThemAndKillsCountForBoth()

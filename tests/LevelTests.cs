@@ -17,7 +17,7 @@ public class LevelTests : World
         Engine.Frame();
 
         Assert.Equal(("40", "300", "50/100"), (level.coinText.text, level.maxCoinText.text, level.manaText.text));
-        Assert.Equal((2, 2), (Count(level.healthParent, "Heart(Clone)"), Count(level.healthParent, "GreyHeart(Clone)")));
+        Assert.Equal((2, 2), Hearts(level.healthParent));
         Assert.Equal(-66.5f, level.manaFill.offsetMax.x);
         Assert.Matches(new Regex("^[0-5][0-9]:[0-5][0-9]$"), level.timerText.text);
         Assert.Equal((40, 300, 2, 4, 50), (PlayerPrefs.GetInt("Money"), PlayerPrefs.GetInt("MaxMoney"), PlayerPrefs.GetInt("Health"), PlayerPrefs.GetInt("MaxHealth"), PlayerPrefs.GetInt("Mana")));
@@ -147,7 +147,7 @@ public class PotionAndDamageTests : World
         Assert.Equal((4, 150, 350), (level.gm.maxHealth, level.gm.maxMana, level.gm.maxMoney));
         Assert.All(potions, p => Assert.True(p == null));
         Engine.Frame();
-        Assert.Equal((3, 1), (Count(level.healthParent, "Heart(Clone)"), Count(level.healthParent, "GreyHeart(Clone)")));
+        Assert.Equal((3, 1), Hearts(level.healthParent));
         Assert.Equal("350", level.maxCoinText.text);
     }
 
@@ -162,7 +162,7 @@ public class PotionAndDamageTests : World
         Assert.False(sprite.enabled);
         Engine.Frame();
         Assert.NotEqual((Vector2)level.player.transform.position, (Vector2)level.camera.transform.position);
-        Assert.Equal((2, 1), (Count(level.healthParent, "Heart(Clone)"), Count(level.healthParent, "GreyHeart(Clone)")));
+        Assert.Equal((2, 1), Hearts(level.healthParent));
         Engine.Run(1.9f);
         Assert.True(sprite.enabled);
         Engine.Run(1f);

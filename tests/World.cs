@@ -33,6 +33,8 @@ public abstract class World
     protected static int Count(Transform parent, string name) =>
         Enumerable.Range(0, parent.childCount).Count(i => parent.GetChild(i).name == name);
 
+    protected static (int, int) Hearts(Transform parent) => (Count(parent, "Heart(Clone)"), Count(parent, "GreyHeart(Clone)"));
+
     // The host's part of the fade animation: once asked to fade, the image ends fully opaque.
     protected static void PlayFade(Animator anim, UnityEngine.UI.Image fade)
     {
