@@ -151,8 +151,6 @@ namespace UnityEngine
                 Engine.AwakeTree(this);
         }
 
-        public bool CompareTag(string t) => tag == t;
-
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         public Component AddComponent(Type type)
@@ -235,7 +233,6 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(IEnumerator routine) => Engine.coroutines.RemoveAll(c => c.owner == this && c.routine == routine);
-        public void StopCoroutine(Coroutine routine) => Engine.coroutines.Remove(routine);
 
         public void InvokeRepeating(string methodName, float time, float repeatRate) =>
             Engine.invokes.Add(new Engine.Repeat { owner = this, method = methodName, next = Time.now + time, rate = repeatRate });
