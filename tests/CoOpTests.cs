@@ -138,14 +138,7 @@ public class CoOpCreditTests : World
     [Fact]
     public void ACeilingMonsterHoldsAndReleasesACoOpPlayer()
     {
-        Ground(Vector3.zero, LevelScene.GroundLayer, 18, 22, 4);
-        GameObject root = LevelScene.Obj("CeilingMonster", new Vector3(20.5f, 2));
-        Transform baitPos = LevelScene.Obj("BaitPos", new Vector3(0, -2), root.transform).transform;
-        GameObject grab = LevelScene.Obj("Grab", new Vector3(0, -1), root.transform);
-        LevelScene.Add<BoxCollider2D>(grab, c => c.isTrigger = true);
-        LevelScene.Add<CeilingMonster>(grab, m => { m.drops = Drops(); m.baitPos = baitPos; m.distance = 2; m.walls = LevelScene.Mask(LevelScene.GroundLayer); m.particles = LevelScene.Particles("P"); });
-        LevelScene.Activate();
-        Engine.Frame();
+        GameObject root = CeilingMonster(20).monster;
         s.player2.transform.position = new Vector3(20.5f, 2.6f);
         Engine.Frame();
         Assert.False(s.move2.canMove);

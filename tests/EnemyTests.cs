@@ -120,30 +120,10 @@ public class EnemyTests : World
         Assert.InRange(Loot(), 0, 1);
     }
 
-    (GameObject monster, GameObject bait, Tilemap ceiling) CeilingMonster()
-    {
-        Tilemap ceiling = Ground(Vector3.zero, LevelScene.GroundLayer, -3, 3, 4);
-        GameObject root = LevelScene.Obj("CeilingMonster", new Vector3(0.5f, 2));
-        Transform baitPos = LevelScene.Obj("BaitPos", new Vector3(0, -2), root.transform).transform;
-        GameObject child = LevelScene.Obj("Grab", new Vector3(0, -1), root.transform);
-        LevelScene.Add<BoxCollider2D>(child, c => c.isTrigger = true);
-        LevelScene.Add<CeilingMonster>(child, m =>
-        {
-            m.drops = Drops();
-            m.baitPos = baitPos;
-            m.distance = 2;
-            m.walls = worldMask;
-            m.particles = LevelScene.Particles("MonsterParticles");
-        });
-        LevelScene.Activate();
-        Engine.Frame();
-        return (root, GameObject.FindGameObjectWithTag("Loot"), ceiling);
-    }
-
     [Fact]
     public void ACeilingMonsterHoldsTheBaitOutOfReachAndHoldsAGrabbedPlayerForTwoSeconds()
     {
-        var (monster, bait, _) = CeilingMonster();
+        var (monster, bait, _) = CeilingMonster(0);
         Assert.Equal(new Vector3(0.5f, 4, -0.3f), monster.transform.position);
         Assert.Equal(new Vector3(0.5f, 2, -0.3f), bait.transform.position);
         Assert.False(bait.GetComponentInChildren<BoxCollider2D>().enabled);
@@ -168,7 +148,7 @@ public class EnemyTests : World
     [Fact]
     public void ACeilingMonsterDiesAndDropsTheBaitWhenItsCeilingIsBlastedAway()
     {
-        var (monster, bait, ceiling) = CeilingMonster();
+        var (monster, bait, ceiling) = CeilingMonster(0);
         Engine.Run(0.5f);
         Assert.True(monster != null);
         ceiling.SetTile(ceiling.WorldToCell(new Vector3(0.5f, 4)), null);

@@ -109,6 +109,27 @@ public abstract class World
         return t;
     }).GetComponent<Table>();
 
+    // A ceiling monster hanging from a ceiling four units up, with its bait; one frame has run.
+    protected static (GameObject monster, GameObject bait, Tilemap ceiling) CeilingMonster(int x)
+    {
+        Tilemap ceiling = Ground(Vector3.zero, LevelScene.GroundLayer, x - 3, x + 3, 4);
+        GameObject root = LevelScene.Obj("CeilingMonster", new Vector3(x + 0.5f, 2));
+        Transform baitPos = LevelScene.Obj("BaitPos", new Vector3(0, -2), root.transform).transform;
+        GameObject child = LevelScene.Obj("Grab", new Vector3(0, -1), root.transform);
+        LevelScene.Add<BoxCollider2D>(child, c => c.isTrigger = true);
+        LevelScene.Add<CeilingMonster>(child, m =>
+        {
+            m.drops = Drops();
+            m.baitPos = baitPos;
+            m.distance = 2;
+            m.walls = LevelScene.Mask(LevelScene.GroundLayer);
+            m.particles = LevelScene.Particles("MonsterParticles");
+        });
+        LevelScene.Activate();
+        Engine.Frame();
+        return (root, GameObject.FindGameObjectWithTag("Loot"), ceiling);
+    }
+
     // Builds objects until one survives its own Start; some remove themselves at random.
     protected static GameObject Survivor(Func<GameObject> make)
     {
