@@ -69,7 +69,9 @@ public class CharacterController2D : MonoBehaviour
 
     private void FixedUpdate()
     {
-        input = new Vector2(Input.GetAxisRaw("Horizontal"), Input.GetAxisRaw("Vertical"));
+        // Player 2's controller reads player 2's axes.
+        string axisSuffix = GetComponent<Player2Movement>() != null ? "2" : "";
+        input = new Vector2(Input.GetAxisRaw("Horizontal" + axisSuffix), Input.GetAxisRaw("Vertical" + axisSuffix));
 
         bool wasGrounded = m_Grounded;
         // Cleared each step and set again only if the ground circle overlaps something other than
@@ -170,11 +172,11 @@ public class CharacterController2D : MonoBehaviour
             }
             else if(input.x == 0)
             {
-                m_Rigidbody2D.velocity = wallJumpOff;
+                m_Rigidbody2D.velocity = new Vector2(-wallDirX * wallJumpOff.x, wallJumpOff.y);
             }
             else
             {
-                m_Rigidbody2D.velocity = wallLeap;
+                m_Rigidbody2D.velocity = new Vector2(-wallDirX * wallLeap.x, wallLeap.y);
             }
         }        
     }

@@ -410,15 +410,14 @@ public class CoOpGameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Both players write the shared keys "LevelNumber" and "Score", so Player 2's values overwrite
-    /// Player 1's.
+    /// Both players write the shared key "LevelNumber"; their level numbers are equal.
     /// </summary>
     public void SaveStats()
     {
         // Player 1
 
         PlayerPrefs.SetInt("LevelNumber", Player1Stats.LevelNumber);
-        PlayerPrefs.SetInt("Score", Player1Stats.Score);
+        PlayerPrefs.SetInt("P1Score", Player1Stats.Score);
 
         PlayerPrefs.SetInt("P1Money", Player1Stats.Money);
         PlayerPrefs.SetInt("P1MaxMoney", Player1Stats.MaxMoney);
@@ -432,7 +431,7 @@ public class CoOpGameManager : MonoBehaviour
         // Player 2
 
         PlayerPrefs.SetInt("LevelNumber", Player2Stats.LevelNumber);
-        PlayerPrefs.SetInt("Score", Player2Stats.Score);
+        PlayerPrefs.SetInt("P2Score", Player2Stats.Score);
 
         PlayerPrefs.SetInt("P2Money", Player2Stats.Money);
         PlayerPrefs.SetInt("P2MaxMoney", Player2Stats.MaxMoney);
@@ -452,7 +451,7 @@ public class CoOpGameManager : MonoBehaviour
         // Player 1
 
         Player1Stats.LevelNumber = PlayerPrefs.GetInt("LevelNumber");
-        Player1Stats.Score = PlayerPrefs.GetInt("Score");
+        Player1Stats.Score = PlayerPrefs.GetInt("P1Score");
 
         Player1Stats.Money = PlayerPrefs.GetInt("P1Money");
         Player1Stats.MaxMoney = PlayerPrefs.GetInt("P1MaxMoney");
@@ -466,7 +465,7 @@ public class CoOpGameManager : MonoBehaviour
         // Player 2
 
         Player2Stats.LevelNumber = PlayerPrefs.GetInt("LevelNumber");
-        Player2Stats.Score = PlayerPrefs.GetInt("Score");
+        Player2Stats.Score = PlayerPrefs.GetInt("P2Score");
 
         Player2Stats.Money = PlayerPrefs.GetInt("P2Money");
         Player2Stats.MaxMoney = PlayerPrefs.GetInt("P2MaxMoney");

@@ -32,9 +32,6 @@ public class Exit : MonoBehaviour
         om.CheckObjectives();
         if (om.allowExit == true)
         {
-            // This runs on every allowed entry, so in co-op each player entering adds one.
-            GameStats.LevelNumber++;
-
             if(isCoOp == true)
             {
                 // In co-op each entering player is hidden, and the level ends when the count
@@ -43,16 +40,19 @@ public class Exit : MonoBehaviour
                 numberOfPlayersExited += 1;
                 if(numberOfPlayersExited == 2)
                 {
-                    cgm.SaveStats();
+                    Player1Stats.LevelNumber++;
+                    Player2Stats.LevelNumber++;
                     cgm.ExitLevel();
+                    cgm.SaveStats();
                 }
             }
             else
             {
+                GameStats.LevelNumber++;
                 if(gm != null)
                 {
-                    gm.SaveStats();
                     gm.ExitLevel();
+                    gm.SaveStats();
                 }               
             }
         }

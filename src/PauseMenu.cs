@@ -22,6 +22,8 @@ public class PauseMenu : MonoBehaviour
 
     private void Start()
     {
+        // A scene starts unpaused; ChangeScene's pause only lasts until the fade ends.
+        GameStats.IsPaused = false;
         paused = GameStats.IsPaused;
     }
     void Update()

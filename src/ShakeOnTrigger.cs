@@ -9,7 +9,8 @@ public class ShakeOnTrigger : MonoBehaviour {
         _shakeInstance = CameraShaker.Instance.StartShake(2f, 15f, 2f);
         // An instant fade-out makes it start silent, so it only appears once a player enters.
         _shakeInstance.StartFadeOut(0);
-        _shakeInstance.DeleteOnInactive = true;
+        // Kept when it fades out, so each entry can fade it in again.
+        _shakeInstance.DeleteOnInactive = false;
     }
 
     void OnTriggerEnter (Collider c) {

@@ -100,5 +100,7 @@ public class CameraTests : World
         player.transform.position = new Vector3(20, 0);
         Engine.Run(3.1f);
         Assert.Equal(0f, MaxShake(0.5f));
+        player.transform.position = Vector3.zero;
+        Assert.True(MaxShake(1.5f) > 1f);
     }
 }

@@ -64,6 +64,19 @@ public class CoOpTests : World
         Input.Press("Jump");
         Frames(2);
         Assert.True(s.player1.GetComponent<Rigidbody2D>().velocity.y > 5f);
+
+        // Player 2 pushing into a wall on its right climbs it by its own keys.
+        for (int y = 1; y < 6; y++)
+            floor.SetTile(new Vector3Int(8, y, 0), LevelScene.Tile);
+        Rigidbody2D body2 = s.player2.GetComponent<Rigidbody2D>();
+        body2.constraints = RigidbodyConstraints2D.FreezeRotation;
+        s.player2.transform.position = new Vector3(7.5f, 3);
+        Input.Hold("Horizontal2", 1);
+        Frames(2);
+        Input.Press("Jump2");
+        Frames(2);
+        Assert.Equal(0f, body2.velocity.x);
+        Assert.Equal(7f - 9.81f * 0.02f, body2.velocity.y, 3);
     }
 
     [Fact]
@@ -169,6 +182,8 @@ public class CoOpCreditTests : World
         Assert.Equal((20, 150, 100), (Player1Stats.EnemyKillsScore, Player1Stats.HealthLeftScore, Player2Stats.HealthLeftScore));
         Assert.Equal(100 + 20 + 150 + Player1Stats.TimeTakenScore, Player1Stats.Score);
         Assert.Equal(2, Player2Stats.Health);
+        Assert.Equal((2, 2, 1), (Player1Stats.LevelNumber, Player2Stats.LevelNumber, GameStats.LevelNumber));
+        Assert.Equal((2, Player1Stats.Score), (PlayerPrefs.GetInt("LevelNumber"), PlayerPrefs.GetInt("P1Score")));
         PlayFade(s.fadeAnim, s.fade);
         Frames(2);
         Assert.Equal(8, LoadedScene());
@@ -211,12 +226,15 @@ public class CoOpCreditTests : World
         Player2Stats.Mana = 33;
         Player2Stats.MaxMoney = 400;
         Player2Stats.LevelNumber = 3;
+        Player1Stats.Score = 100;
+        Player2Stats.Score = 200;
         s.cgm.SaveStats();
         Player1Stats.ResetStats();
         Player2Stats.ResetStats();
         Assert.Equal((0, 3, 0, 100, 1), (Player1Stats.Money, Player1Stats.MaxHealth, Player2Stats.Money, Player2Stats.Mana, Player2Stats.LevelNumber));
         s.cgm.LoadStats();
         Assert.Equal((11, 5, 22, 33, 400, 3), (Player1Stats.Money, Player1Stats.MaxHealth, Player2Stats.Money, Player2Stats.Mana, Player2Stats.MaxMoney, Player2Stats.LevelNumber));
+        Assert.Equal((100, 200), (Player1Stats.Score, Player2Stats.Score));
     }
 
     [Fact]

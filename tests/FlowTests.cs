@@ -72,6 +72,7 @@ public class FlowTests : World
         Assert.InRange(GameStats.TimeTakenScore, 295, 300);
         Assert.Equal(240 + GameStats.TimeTakenScore, GameStats.Score);
         Assert.Equal((130, 2), (GameStats.Money, GameStats.Health));
+        Assert.Equal((GameStats.Score, 130), (PlayerPrefs.GetInt("Score"), PlayerPrefs.GetInt("Money")));
         PlayFade(level.fadeAnim, level.fade);
         Frames(2);
         Assert.Equal(2, LoadedScene());
@@ -120,6 +121,16 @@ public class FlowTests : World
         PlayFade(level.fadeAnim, level.fade);
         Frames(2);
         Assert.Equal(4, LoadedScene());
+
+        // The scene loaded next starts unpaused: its first Cancel pauses.
+        LevelScene next = LevelScene.Build(false);
+        GameObject nextPanel = LevelScene.Obj("PauseMenu");
+        LevelScene.Add<PauseMenu>(LevelScene.Obj("Pause"), p => p.pauseMenu = nextPanel);
+        LevelScene.Activate();
+        Engine.Frame();
+        Input.Press("Cancel");
+        Engine.Frame();
+        Assert.True(nextPanel.activeSelf && GameStats.IsPaused && !next.controller.enabled);
     }
 
     [Fact]

@@ -47,11 +47,16 @@ public class PlayerTests : World
         Ground(Vector3.zero, LevelScene.GroundLayer, 1, 1, -5);
         Tilemap wall = Ground(Vector3.zero, LevelScene.GroundLayer, 1, 1, -4);
         for (int y = -3; y < 10; y++)
-            wall.SetTile(new Vector3Int(1, y, 0), LevelScene.Tile);
-        (float, Vector2)[] cases = { (1, level.controller.wallJumpClimb), (0, level.controller.wallJumpOff), (-1, level.controller.wallLeap) };
-        foreach (var (input, expected) in cases)
         {
-            level.player.transform.position = new Vector3(0.5f, 0);
+            wall.SetTile(new Vector3Int(1, y, 0), LevelScene.Tile);
+            wall.SetTile(new Vector3Int(-2, y, 0), LevelScene.Tile);
+        }
+        // A wall on the player's right (side 1), then on its left: pushing off and leaping go away from it.
+        Vector2 off = level.controller.wallJumpOff, leap = level.controller.wallLeap;
+        foreach (int side in new[] { 1, -1 })
+        foreach (var (input, expected) in new (float, Vector2)[] { (side, level.controller.wallJumpClimb), (0, new Vector2(-side * off.x, off.y)), (-side, new Vector2(-side * leap.x, leap.y)) })
+        {
+            level.player.transform.position = new Vector3(0.5f * side, 0);
             level.body.velocity = Vector2.zero;
             Input.Hold("Horizontal", input);
             Frames(2);
