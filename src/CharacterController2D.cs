@@ -22,6 +22,7 @@ public class CharacterController2D : MonoBehaviour
     private Rigidbody2D m_Rigidbody2D;
     private bool m_FacingRight = true;  // For determining which way the player is currently facing.
     private Vector3 m_Velocity = Vector3.zero;
+    private string axisSuffix;          // "2" on player 2, whose controller reads player 2's axes.
 
     public RaycastHit2D m_OnLeftWall;
     public RaycastHit2D m_OnRightWall;
@@ -49,6 +50,7 @@ public class CharacterController2D : MonoBehaviour
     private void Awake()
     {
         m_Rigidbody2D = GetComponent<Rigidbody2D>();
+        axisSuffix = GetComponent<Player2Movement>() != null ? "2" : "";
 
         if (OnLandEvent == null)
             OnLandEvent = new UnityEvent();
@@ -69,8 +71,6 @@ public class CharacterController2D : MonoBehaviour
 
     private void FixedUpdate()
     {
-        // Player 2's controller reads player 2's axes.
-        string axisSuffix = GetComponent<Player2Movement>() != null ? "2" : "";
         input = new Vector2(Input.GetAxisRaw("Horizontal" + axisSuffix), Input.GetAxisRaw("Vertical" + axisSuffix));
 
         bool wasGrounded = m_Grounded;
