@@ -16,6 +16,8 @@ public class CeilingMonster : MonoBehaviour
 
     public GameObject particles;
     GameObject bait;
+    // The player held by the grab, let go if the monster dies first.
+    Collider2D grabbed;
 
     void Start()
     {
@@ -79,6 +81,13 @@ public class CeilingMonster : MonoBehaviour
             // Dynamic lets the released bait fall under gravity.
             bait.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Dynamic;
 
+            // The grab coroutine stops with the monster, so a held player is released here.
+            if (grabbed != null)
+            {
+                SetCanMove(grabbed, true);
+                grabbed.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
+            }
+
             Destroy(transform.parent.gameObject);
         }
     }
@@ -119,6 +128,7 @@ public class CeilingMonster : MonoBehaviour
 
     IEnumerator DisablePlayer(Collider2D player)
     {
+        grabbed = player;
         SetCanMove(player, false);
         // Holds the player in place during the grab; this is replaced with FreezeRotation on
         // release.

@@ -155,9 +155,8 @@ public class CoOpGameManager : MonoBehaviour
         p1manaFill.offsetMax = new Vector2(-133f + (p1mana / p1maxMana) * 133, p1manaFill.offsetMax.y);
         p1maxCoinText.text = p1maxMoney.ToString();
 
-        // This runs every frame while health is zero or below, so it starts a new fade coroutine
-        // each frame until the scene changes.
-        if (p1health <= 0)
+        // Runs once for each player: the dead player is found only while still active.
+        if (p1health <= 0 && GameObject.Find("Player1") != null)
         {
             timer.Stop();
 
@@ -184,7 +183,7 @@ public class CoOpGameManager : MonoBehaviour
         p2manaFill.offsetMax = new Vector2(-133f + (p2mana / p2maxMana) * 133, p2manaFill.offsetMax.y);
         p2maxCoinText.text = p2maxMoney.ToString();
 
-        if (p2health <= 0)
+        if (p2health <= 0 && GameObject.Find("Player2") != null)
         {
             timer.Stop();
 
@@ -213,9 +212,8 @@ public class CoOpGameManager : MonoBehaviour
         // level.
         Player1Stats.Score += Player1Stats.EnemyKillsScore + Player1Stats.TimeTakenScore + Player1Stats.HealthLeftScore;
 
-        // Only coins gained this level are added, so the running total carried between levels
-        // comes from the stats class, not from p1money.
-        Player1Stats.Money += p1moneyThisLevel;
+        // The total carried between levels is the coins held now, spending included.
+        Player1Stats.Money = p1money;
         Player1Stats.Health = p1health;
         Player1Stats.MaxHealth = p1maxHealth;
         Player1Stats.Mana = (int)p1mana;
@@ -228,7 +226,7 @@ public class CoOpGameManager : MonoBehaviour
         Player2Stats.HealthLeftScore = p2health * 50;
         Player2Stats.Score += Player2Stats.EnemyKillsScore + Player2Stats.TimeTakenScore + Player2Stats.HealthLeftScore;
 
-        Player2Stats.Money += p2moneyThisLevel;
+        Player2Stats.Money = p2money;
         Player2Stats.Health = p2health;
         Player2Stats.MaxHealth = p2maxHealth;
         Player2Stats.Mana = (int)p2mana;

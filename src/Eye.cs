@@ -123,14 +123,15 @@ public class Eye : MonoBehaviour
                 collider.enabled = true;
             }
 
-            // The overlap is tested once before the loop. A drop that starts inside world geometry
-            // is raised the full 5 × 0.2 = 1.0 unit.
+            // A drop that starts inside world geometry is raised 0.2 at a time, up to 1.0 unit,
+            // until it clears.
             Collider2D worldCheckCol = Physics2D.OverlapCircle(lootObj.transform.position, 0.5f, world);
             for (int i = 0; i < 5; i++)
             {
                 if (worldCheckCol != null)
                 {
                     lootObj.transform.position = new Vector2(lootObj.transform.position.x, lootObj.transform.position.y + 0.2f);
+                    worldCheckCol = Physics2D.OverlapCircle(lootObj.transform.position, 0.5f, world);
                 }
             }
         }

@@ -95,7 +95,8 @@ public class GameManager : MonoBehaviour
         string seconds = timer.Elapsed.Seconds.ToString("00");
         timerText.text = minutes + ":" + seconds;
 
-        if (health <= 0)
+        // Runs once: the player is found only while still active.
+        if (health <= 0 && GameObject.Find("Player") != null)
         {
             timer.Stop();
             GameObject player = GameObject.Find("Player");
@@ -120,8 +121,8 @@ public class GameManager : MonoBehaviour
         // The three part scores are overwritten each level; only Score accumulates.
         GameStats.Score += GameStats.EnemyKillsScore + GameStats.TimeTakenScore + GameStats.HealthLeftScore;
 
-        // Only coins earned this level are added to the carried-over total.
-        GameStats.Money += moneyThisLevel;
+        // The carried-over total is the coins held now, spending included.
+        GameStats.Money = money;
         GameStats.Health = health;
         GameStats.MaxHealth = maxHealth;
         GameStats.Mana = (int)mana;

@@ -35,8 +35,14 @@ public class LocalLeaderboard : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // Only the leaderboard screen assigns the texts; elsewhere the cached scores stay 0, so
-        // SetScore compares against zeros.
+        // SetScore compares against the stored scores on every screen; only the leaderboard
+        // screen assigns the texts.
+        score1 = PlayerPrefs.GetInt("Score1", 0);
+        score2 = PlayerPrefs.GetInt("Score2", 0);
+        score3 = PlayerPrefs.GetInt("Score3", 0);
+        score4 = PlayerPrefs.GetInt("Score4", 0);
+        score5 = PlayerPrefs.GetInt("Score5", 0);
+
         if (name1Text != null)
         {
             // The display strings carry a rank prefix, while the stored names have none.
@@ -51,12 +57,6 @@ public class LocalLeaderboard : MonoBehaviour
             name3Text.text = name3;
             name4Text.text = name4;
             name5Text.text = name5;
-
-            score1 = PlayerPrefs.GetInt("Score1", 0);
-            score2 = PlayerPrefs.GetInt("Score2", 0);
-            score3 = PlayerPrefs.GetInt("Score3", 0);
-            score4 = PlayerPrefs.GetInt("Score4", 0);
-            score5 = PlayerPrefs.GetInt("Score5", 0);
 
             score1Text.text = ": " + score1.ToString();
             score2Text.text = ": " + score2.ToString();

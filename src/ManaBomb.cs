@@ -108,13 +108,13 @@ public class ManaBomb : MonoBehaviour
 
             Collider2D wallDetect = Physics2D.OverlapCircle(gold.transform.position, .5f, world);
 
-            // wallDetect is measured once, so any overlap lifts the drop by the full 5 × 0.2 = 1
-            // unit.
+            // Lifts the drop 0.2 at a time, up to 1 unit, until it clears the wall.
             for (int i = 0; i < 5; i++)
             {
                 if (wallDetect != null)
                 {
                     gold.transform.position = new Vector2(gold.transform.position.x, gold.transform.position.y + .2f);
+                    wallDetect = Physics2D.OverlapCircle(gold.transform.position, .5f, world);
                 }
             }
         }

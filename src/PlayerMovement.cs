@@ -245,7 +245,7 @@ public class PlayerMovement : MonoBehaviour
             // Holding down while in the air doubles gravity for a faster drop.
             rb.gravityScale = 2f;
         }
-        else
+        else if (!isClimbing)
         {
             rb.gravityScale = 1f;
         }

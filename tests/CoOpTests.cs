@@ -77,6 +77,23 @@ public class CoOpTests : World
         Frames(2);
         Assert.Equal(0f, body2.velocity.x);
         Assert.Equal(7f - 9.81f * 0.02f, body2.velocity.y, 3);
+        Input.Release("Horizontal2");
+
+        // Each player on a ladder stays put once their keys are released.
+        foreach (var (p, axis) in new[] { (s.player1, "Vertical"), (s.player2, "Vertical2") })
+        {
+            GameObject ladder = LevelScene.Obj("Ladder", p.transform.position);
+            ladder.layer = LevelScene.LadderLayer;
+            LevelScene.Add<BoxCollider2D>(ladder, c => c.isTrigger = true);
+            LevelScene.Activate();
+            Input.Hold(axis, 1);
+            Engine.Frame();
+            Input.Release(axis);
+            Engine.Frame();
+            float y = p.transform.position.y;
+            Engine.Run(0.5f);
+            Assert.Equal(y, p.transform.position.y);
+        }
     }
 
     [Fact]
@@ -171,6 +188,9 @@ public class CoOpCreditTests : World
         s.cgm.enemiesKilled = 1;
         s.cgm.p2health = 2;
         Player1Stats.Score = 100;
+        // Player 2 carries 60 coins into the level and spends 50.
+        Player2Stats.Money = s.cgm.p2money = 60;
+        s.cgm.AddP2Coins(-50);
         Engine.Frame();
         s.player1.transform.position = exit.transform.position;
         Engine.Frame();
@@ -181,7 +201,7 @@ public class CoOpCreditTests : World
         Assert.False(s.player2.activeSelf);
         Assert.Equal((20, 150, 100), (Player1Stats.EnemyKillsScore, Player1Stats.HealthLeftScore, Player2Stats.HealthLeftScore));
         Assert.Equal(100 + 20 + 150 + Player1Stats.TimeTakenScore, Player1Stats.Score);
-        Assert.Equal(2, Player2Stats.Health);
+        Assert.Equal((2, 10), (Player2Stats.Health, Player2Stats.Money));
         Assert.Equal((2, 2, 1), (Player1Stats.LevelNumber, Player2Stats.LevelNumber, GameStats.LevelNumber));
         Assert.Equal((2, Player1Stats.Score), (PlayerPrefs.GetInt("LevelNumber"), PlayerPrefs.GetInt("P1Score")));
         PlayFade(s.fadeAnim, s.fade);
@@ -192,10 +212,19 @@ public class CoOpCreditTests : World
     [Fact]
     public void APlayerAtZeroHealthIsHiddenAndTheGameOverSceneFollows()
     {
-        s.cgm.p2health = 0;
+        var errors = Errors();
+        s.cgm.p1health = 0;
         Engine.Frame();
+        Assert.False(s.player1.activeSelf);
+        Assert.True(s.player2.activeSelf);
+        // Player 2's HUD still follows.
+        s.cgm.p2mana = 50;
+        Engine.Frame();
+        Assert.Equal("50/100", s.cgm.p2manaText.text);
+        s.cgm.p2health = 0;
+        Frames(2);
         Assert.False(s.player2.activeSelf);
-        Assert.True(s.player1.activeSelf);
+        Assert.Equal("", errors.ToString());
         PlayFade(s.fadeAnim, s.fade);
         Frames(2);
         Assert.Equal(9, LoadedScene());

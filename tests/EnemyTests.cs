@@ -98,7 +98,8 @@ public class EnemyTests : World
         Assert.True(Engine.RunUntil(() => body == null, 2f));
         Assert.Equal((2, 1), (level.gm.health, level.gm.enemiesKilled));
         GameObject drop = GameObject.FindGameObjectWithTag("Loot");
-        Assert.Equal(1.05f, drop.transform.position.y, 1);
+        // Lifted in steps of 0.2 until clear of the floor.
+        Assert.Equal(0.65f, drop.transform.position.y, 2);
         Assert.True(drop.GetComponentInChildren<BoxCollider2D>().enabled);
     }
 
@@ -149,12 +150,15 @@ public class EnemyTests : World
     public void ACeilingMonsterDiesAndDropsTheBaitWhenItsCeilingIsBlastedAway()
     {
         var (monster, bait, ceiling) = CeilingMonster(0);
+        level.player.transform.position = new Vector3(0.5f, 2.6f);
         Engine.Run(0.5f);
-        Assert.True(monster != null);
+        Assert.True(monster != null && !level.pm.canMove);
         ceiling.SetTile(ceiling.WorldToCell(new Vector3(0.5f, 4)), null);
         Engine.Frame();
         Assert.True(monster == null);
-        Assert.Equal((1, 0), (level.gm.enemiesKilled, level.gm.megaEnemiesKilled));
+        // The player held at the time is let go.
+        Assert.Equal((true, RigidbodyConstraints2D.FreezeRotation), (level.pm.canMove, level.body.constraints));
+        Assert.Equal((2, 1), (level.gm.enemiesKilled, level.gm.megaEnemiesKilled));
         Assert.Equal(RigidbodyType2D.Dynamic, bait.GetComponent<Rigidbody2D>().bodyType);
         Assert.True(bait.GetComponentInChildren<BoxCollider2D>().enabled);
     }

@@ -64,6 +64,7 @@ public class FlowTests : World
         level.gm.enemiesKilled = 2;
         level.gm.megaEnemiesKilled = 1;
         level.gm.AddCoins(30);
+        level.gm.AddCoins(-50);
         level.gm.health = 2;
         level.player.transform.position = exit.transform.position;
         Engine.Frame();
@@ -71,8 +72,8 @@ public class FlowTests : World
         Assert.Equal((140, 100), (GameStats.EnemyKillsScore, GameStats.HealthLeftScore));
         Assert.InRange(GameStats.TimeTakenScore, 295, 300);
         Assert.Equal(240 + GameStats.TimeTakenScore, GameStats.Score);
-        Assert.Equal((130, 2), (GameStats.Money, GameStats.Health));
-        Assert.Equal((GameStats.Score, 130), (PlayerPrefs.GetInt("Score"), PlayerPrefs.GetInt("Money")));
+        Assert.Equal((80, 2), (GameStats.Money, GameStats.Health));
+        Assert.Equal((GameStats.Score, 80), (PlayerPrefs.GetInt("Score"), PlayerPrefs.GetInt("Money")));
         PlayFade(level.fadeAnim, level.fade);
         Frames(2);
         Assert.Equal(2, LoadedScene());
@@ -83,7 +84,9 @@ public class FlowTests : World
     {
         Engine.Frame();
         level.gm.health = 0;
-        Engine.Frame();
+        var errors = Errors();
+        Frames(2);
+        Assert.Equal("", errors.ToString());
         Assert.False(level.player.activeSelf);
         Assert.NotNull(GameObject.Find("PlayerParticles(Clone)"));
         Assert.False(level.gm.timer.IsRunning);

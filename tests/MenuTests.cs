@@ -153,6 +153,15 @@ public class MenuTests : World
         board.SetScore();
         Assert.Equal(("Ann", "Zed", "Bob", "Cat", "Dan"), (PlayerPrefs.GetString("Name1"), PlayerPrefs.GetString("Name2"), PlayerPrefs.GetString("Name3"), PlayerPrefs.GetString("Name4"), PlayerPrefs.GetString("Name5")));
         Assert.Equal((450, 400, 200), (PlayerPrefs.GetInt("Score2"), PlayerPrefs.GetInt("Score3"), PlayerPrefs.GetInt("Score5")));
+
+        // The name-entry screen has the name field alone.
+        LocalLeaderboard entry = LevelScene.Add<LocalLeaderboard>(LevelScene.Obj("Entry"), b => b.nameText = board.nameText);
+        LevelScene.Activate();
+        Engine.Frame();
+        GameStats.Score = 420;
+        board.nameText.text = "Yan";
+        entry.SetScore();
+        Assert.Equal(("Ann", "Zed", "Yan", "Bob", "Cat"), (PlayerPrefs.GetString("Name1"), PlayerPrefs.GetString("Name2"), PlayerPrefs.GetString("Name3"), PlayerPrefs.GetString("Name4"), PlayerPrefs.GetString("Name5")));
     }
 
     [Fact]

@@ -81,6 +81,11 @@ public class PlayerTests : World
         float y = level.player.transform.position.y;
         Engine.Run(0.5f);
         Assert.InRange(level.player.transform.position.y - y, 1.2f, 1.5f);
+        Input.Release("Vertical");
+        Engine.Frame();
+        y = level.player.transform.position.y;
+        Engine.Run(0.5f);
+        Assert.Equal(y, level.player.transform.position.y);
 
         ladder.SetActive(false);
         Input.Hold("Vertical", -1);

@@ -42,6 +42,14 @@ public abstract class World
         fade.color = new Color(0, 0, 0, 1);
     }
 
+    // Collects what the stand-in reports of exceptions thrown in the scripts.
+    protected static System.IO.StringWriter Errors()
+    {
+        var errors = new System.IO.StringWriter();
+        Console.SetError(errors);
+        return errors;
+    }
+
     protected static int LoadedScene() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex;
 
     protected static Tilemap Ground(Vector3 origin, int layer, int fromX, int toX, int y = 0)
