@@ -18,12 +18,11 @@ public class Censor : MonoBehaviour
             GetComponent<TMP_InputField>().text = "";
     }
 
-    public Censor()
+    void Awake()
     {
-        string path = "Assets/swearWords.csv";
+        // StreamingAssets is copied into a built player, unlike the rest of the Assets folder.
+        string path = Path.Combine(Application.streamingAssetsPath, "swearWords.csv");
 
-        // The path resolves against the process working directory when Unity constructs the
-        // component.
         badWords = File.ReadAllText(path).Split(',');
     }
 }

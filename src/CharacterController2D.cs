@@ -86,7 +86,7 @@ public class CharacterController2D : MonoBehaviour
         // m_OnWall.
         wallDirX = (m_OnLeftWall) ? -1 : 1;
 
-        Mathf.Clamp(m_Velocity.y, 0, 600);
+        m_Velocity.y = Mathf.Clamp(m_Velocity.y, 0, 600);
 
         if (m_OnWall)
         {

@@ -166,7 +166,8 @@ public class Eye : MonoBehaviour
             GameObject particleObj = Instantiate(particles, transform.position, Quaternion.identity);
             particleObj.transform.SetParent(null);
             // Destroy is deferred to the end of the frame, so Loot below can still read
-            // transform.position.
+            // transform.position; hiding at once stops a second contact this frame.
+            transform.parent.gameObject.SetActive(false);
             Destroy(transform.parent.gameObject);
             Destroy(particleObj, 5f);
             Loot();

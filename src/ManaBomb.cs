@@ -135,7 +135,8 @@ public class ManaBomb : MonoBehaviour
             GameObject run = Instantiate(particles, transform.position, Quaternion.identity);
             run.transform.SetParent(null);
             // Destroy takes effect at the end of the frame, so Loot below still runs and spawns at
-            // this position.
+            // this position; hiding at once stops a second contact this frame.
+            transform.parent.gameObject.SetActive(false);
             Destroy(transform.parent.gameObject);
             Destroy(run, 5);
             Loot();

@@ -194,6 +194,11 @@ public class PlayerMovement : MonoBehaviour
             //boolean statements used for various animations
             animator.SetFloat("Speed", Mathf.Abs(horizontalMove));
         }
+        else
+        {
+            // Stops the run, so FixedUpdate doesn't keep moving a player that can't move.
+            horizontalMove = 0;
+        }
         // Talisman effects are read from the inventory every frame, so speed and jump force follow
         // the items held.
         im.UpdateInventory(false);

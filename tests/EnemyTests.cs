@@ -131,13 +131,17 @@ public class EnemyTests : World
         Assert.Equal(RigidbodyType2D.Kinematic, bait.GetComponent<Rigidbody2D>().bodyType);
 
         level.body.constraints = RigidbodyConstraints2D.FreezeRotation;
+        Input.Hold("Horizontal", 1);
+        Engine.Frame();
         level.player.transform.position = new Vector3(0.5f, 2.6f);
         Engine.Frame();
         Assert.Equal((1, 1), (level.gm.enemiesKilled, level.gm.megaEnemiesKilled));
         Assert.False(level.pm.canMove);
         Vector3 held = level.player.transform.position;
         Engine.Run(1.9f);
-        Assert.Equal(held, level.player.transform.position);
+        // A held player is not running, so no dust is kicked up.
+        Assert.Equal((held, false), (level.player.transform.position, level.pm.walkParticles.activeSelf));
+        Input.Release("Horizontal");
         Engine.Run(0.2f);
         Assert.Equal((2, true), (level.gm.health, level.pm.canMove));
         Assert.Equal(RigidbodyConstraints2D.FreezeRotation, level.body.constraints);
