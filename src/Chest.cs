@@ -38,6 +38,8 @@ public class Chest : MonoBehaviour
             particle.transform.SetParent(null);
             Destroy(particle, 5);
 
+            // Hidden at once, so a second player's contact this frame gives nothing more.
+            gameObject.SetActive(false);
             Destroy(gameObject);
         }
     }

@@ -62,6 +62,8 @@ public class Coin : MonoBehaviour
             particle.transform.SetParent(null);
             Destroy(particle, 5);
 
+            // Hidden at once, so a second player's contact this frame gives nothing more.
+            transform.parent.gameObject.SetActive(false);
             Destroy(transform.parent.gameObject);
         }
     }

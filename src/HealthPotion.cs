@@ -195,6 +195,8 @@ public class HealthPotion : MonoBehaviour
             if (gm != null)
                 gm.UpdateHealth();
 
+            // Hidden at once, so a second player's contact this frame gives nothing more.
+            gameObject.SetActive(false);
             // When the potion is a child, the whole parent object is removed so no empty holder is
             // left behind.
             if (transform.parent != null)

@@ -55,6 +55,8 @@ public class Pottery : MonoBehaviour
             GameObject potteryEffect = Instantiate(potteryParticles, transform.position, Quaternion.identity);
             potteryEffect.transform.SetParent(null);
             Destroy(potteryEffect, 5f);
+            // Hidden at once, so a second player's contact this frame gives nothing more.
+            gameObject.SetActive(false);
             Destroy(gameObject);
         }
     }
